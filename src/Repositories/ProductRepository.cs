@@ -337,13 +337,13 @@ namespace PelvoTro.DataAccess.Repositories
             if (powderFlowMin.HasValue)
             {
                 // FFC at or below 10 maps linearly to FFC/12, so FFC 6 gives 0.5 and FFC 10 gives
-                // about 0.833; above 10 the slope drops to 1/120 from a base of 1/12, so FFC 22
-                // gives 1/12 + 12/120 = about 0.183. The bound is compared against this mapped
-                // value, not the raw FFC, and the two branches don't join at FFC 10.
+                // about 0.833; above 10 the slope drops to 1/120 from a base of 10/12, so FFC 22
+                // gives 10/12 + 12/120 = about 0.933. The bound is compared against this mapped
+                // value, not the raw FFC.
                 query = query.Where(p => p.FfcFacet == null ||
                     p.FfcFacet == -9999.00m ||
                     (p.FfcFacet <= 10 && p.FfcFacet / 12 >= powderFlowMin.Value) ||
-                    (p.FfcFacet > 10 && 1m / 12m + (p.FfcFacet - 10) / 120m >= powderFlowMin.Value));
+                    (p.FfcFacet > 10 && 10m / 12m + (p.FfcFacet - 10) / 120m >= powderFlowMin.Value));
             }
             if (powderFlowMax.HasValue)
             {
@@ -352,7 +352,7 @@ namespace PelvoTro.DataAccess.Repositories
                 query = query.Where(p => p.FfcFacet == null ||
                     p.FfcFacet == -9999.00m ||
                     (p.FfcFacet <= 10 && p.FfcFacet / 12 <= powderFlowMax.Value) ||
-                    (p.FfcFacet > 10 && 1m / 12m + (p.FfcFacet - 10) / 120m <= powderFlowMax.Value));
+                    (p.FfcFacet > 10 && 10m / 12m + (p.FfcFacet - 10) / 120m <= powderFlowMax.Value));
             }
 
             if (compactabilityMin.HasValue)
