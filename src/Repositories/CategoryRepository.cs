@@ -38,8 +38,8 @@ namespace PelvoTro.DataAccess.Repositories
                 .ToListAsync();
 
             // Keys are trimmed and matched ignoring case, so "Tools " and "tools" map to one key.
-            // Two live categories whose trimmed names differ only in case make ToDictionary throw.
-            return categories.ToDictionary(
+            // Of live categories whose trimmed names differ only in case, the first one read keeps the key.
+            return categories.DistinctBy(c => c.CategoryName.Trim(), StringComparer.OrdinalIgnoreCase).ToDictionary(
                 c => c.CategoryName.Trim(),
                 c => c.CategoryId,
                 StringComparer.OrdinalIgnoreCase);

@@ -189,8 +189,8 @@ namespace PelvoTro.DataAccess.Repositories
                     && !p.IsDeleted)
                 .ToListAsync();
 
-            // ToDictionary throws if the same id appears twice in productIds.
-            var orderLookup = productIds
+            // An id requested twice keeps the position of its first request.
+            var orderLookup = productIds.Distinct()
                 .Select((id, index) => new { id, index })
                 .ToDictionary(x => x.id, x => x.index);
 

@@ -42,6 +42,9 @@ namespace PelvoTro.DataAccess.Tests
             var lookup = await _repository.GetCategoryNameToIdLookupAsync();
 
             Assert.Equal(tools.CategoryId, lookup["tools"]);
+
+            await _repository.GetOrCreateCategoryAsync("TOOLS");
+            Assert.Single(await _repository.GetCategoryNameToIdLookupAsync());
         }
 
         [Fact]

@@ -83,6 +83,7 @@ namespace PelvoTro.DataAccess.Tests
             var products = await _repository.GetProductsByIdsAsync(new() { second.ProductId, inactive.ProductId, first.ProductId });
 
             Assert.Equal(new[] { "Second", "First" }, Names(products));
+            Assert.Equal(new[] { "First", "Second" }, Names(await _repository.GetProductsByIdsAsync(new() { first.ProductId, second.ProductId, first.ProductId })));
         }
 
         [Fact]
