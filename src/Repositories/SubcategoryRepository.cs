@@ -1,5 +1,4 @@
 using PelvoTro.DataAccess.Entity;
-using PelvoTro.Models;
 using Microsoft.EntityFrameworkCore;
 
 namespace PelvoTro.DataAccess.Repositories
@@ -320,7 +319,7 @@ namespace PelvoTro.DataAccess.Repositories
 
             // The lookup and insert are separate round trips with no transaction, so two
             // concurrent calls with the same name can each create a row.
-            var newSubcategory = new DataAccess.Entity.Subcategory
+            var newSubcategory = new Subcategory
             {
                 SubcategoryId = Guid.NewGuid(),
                 CategoryId = categoryId,
